@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DORDANOR.ShamelessPlug
+{
+    /// <summary>
+    /// Accepts a raycast only where the point overlaps one of this object's 2D colliders. With no
+    /// colliders, every raycast is rejected.
+    /// </summary>
+    public class Collider2DFilter : MonoBehaviour, ICanvasRaycastFilter
+    {
+        Collider2D[] _colliders = null;
+
+        void Awake()
+        {
+            // Cached once, so a collider added after Awake is not seen.
+            _colliders = GetComponents<Collider2D>();
+        }
+
+        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
+        {
+            for (int i = _colliders.Length, j = 0; j < i; ++j)
+            {
+                var c = _colliders[j];
+                if (c.OverlapPoint(sp))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
