@@ -10,7 +10,7 @@ namespace DORDANOR.ShamelessPlug
     {
         #region Variables
 
-        public static readonly Uri BaseUri = new Uri("https://plug.example/");
+        public static readonly Uri BaseUri = new Uri(Environment.GetEnvironmentVariable("PLUG_BASE_URI") ?? "https://plug.example/");
         public const string DisableKey = "dordanor_plug_disable";
 
 
