@@ -37,9 +37,9 @@ var uiImage = uiButton.image;
 Console.WriteLine("FancyUI: shown {0}, size {1}, sprite {2}, hover {3}, collider {4}", uiImage.enabled, uiImage.rectTransform.sizeDelta,
     Scene.Describe(uiImage.sprite), Scene.Describe(uiButton.spriteState.highlightedSprite), Scene.Describe(fancyUI.GetComponent<PolygonCollider2D>()));
 // A click on the image's rect: the centre, inside a polygon, and a corner, outside it.
+var filter = fancyUI.GetComponent<ICanvasRaycastFilter>();
 foreach (var point in new[] { new Vector2(0, 0), uiImage.rectTransform.sizeDelta * 0.45f })
 {
-    var filter = fancyUI.GetComponent<ICanvasRaycastFilter>();
     var accepted = uiImage.enabled && (filter == null || filter.IsRaycastLocationValid(point, null));
     Console.WriteLine("FancyUI: click at {0} {1}", point, accepted ? "accepted" : "rejected");
     if (accepted)

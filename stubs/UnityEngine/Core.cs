@@ -219,7 +219,6 @@ namespace UnityEngine
                     if (!top.MoveNext())
                     {
                         _stack.Pop();
-                        _waitFor = null;
                     }
                     else if (top.Current is IEnumerator nested)
                     {
