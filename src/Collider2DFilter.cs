@@ -19,10 +19,11 @@ namespace DORDANOR.ShamelessPlug
 
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
         {
+            RectTransformUtility.ScreenPointToWorldPointInRectangle((RectTransform)transform, sp, eventCamera, out var wp);
             for (int i = _colliders.Length, j = 0; j < i; ++j)
             {
                 var c = _colliders[j];
-                if (c.OverlapPoint(sp))
+                if (c.OverlapPoint(wp))
                 {
                     return true;
                 }

@@ -98,6 +98,7 @@ namespace DORDANOR.ShamelessPlug
 
             // The old sprite is destroyed before it is replaced, so it is not left behind on a
             // reload.
+            UnityEngine.Object.Destroy(_idleSprite ? _idleSprite.texture : null);
             UnityEngine.Object.Destroy(_idleSprite);
             _idleSprite = null;
 
@@ -119,6 +120,7 @@ namespace DORDANOR.ShamelessPlug
                     _idleSprite = SpriteFromTexture(DownloadHandlerTexture.GetContent(req), "FancyButton idle sprite", pixelsPerUnit, pivot);
                 }
             }
+            UnityEngine.Object.Destroy(_hoverSprite ? _hoverSprite.texture : null);
             UnityEngine.Object.Destroy(_hoverSprite);
             _hoverSprite = null;
             if (!string.IsNullOrEmpty(_data.fancy_button.hover))
@@ -139,7 +141,9 @@ namespace DORDANOR.ShamelessPlug
 
         public void DestroySprites()
         {
+            UnityEngine.Object.Destroy(_idleSprite ? _idleSprite.texture : null);
             UnityEngine.Object.Destroy(_idleSprite);
+            UnityEngine.Object.Destroy(_hoverSprite ? _hoverSprite.texture : null);
             UnityEngine.Object.Destroy(_hoverSprite);
         }
 

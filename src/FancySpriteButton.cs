@@ -93,7 +93,7 @@ namespace DORDANOR.ShamelessPlug
 
         void OnMouseEnter()
         {
-            _renderer.sprite = _hoverSprite;
+            _renderer.sprite = _hoverSprite ? _hoverSprite : _idleSprite;
         }
 
         void OnMouseExit()

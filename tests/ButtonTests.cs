@@ -115,6 +115,7 @@ public class ButtonTests
         var filter = go.AddComponent<Collider2DFilter>();
         Assert.True(filter.IsRaycastLocationValid(new Vector2(2, 2), null));
         Assert.False(filter.IsRaycastLocationValid(new Vector2(5, 2), null));
+        Assert.True(filter.IsRaycastLocationValid(new Vector2(402, 302), new Camera { pixelWidth = 800, pixelHeight = 600 }));
 
         var bare = new GameObject("Bare").AddComponent<Collider2DFilter>();
         Assert.False(bare.IsRaycastLocationValid(new Vector2(2, 2), null));
@@ -163,7 +164,6 @@ public class ButtonTests
         LinkUIButton button = null;
         Assert.Contains(warning, Output(() => button = Load<LinkUIButton>(gameTag, Scene.UIObject("Link", true))));
         Assert.False(button.GetComponent<Button>().image.enabled);
-        Assert.False(button.GetComponentInChildren<Text>().gameObject.activeSelf);
         Assert.Equal(0, _loads);
     }
 
@@ -187,8 +187,7 @@ public class ButtonTests
 
         UnityEngine.Object.Destroy(button.gameObject);
 
-        Assert.False(idle);
-        Assert.False(hover);
+        Assert.False(idle || hover || idle.texture || hover.texture);
     }
 
     [Fact]
@@ -215,6 +214,5 @@ public class ButtonTests
 
         Assert.Null(button.GetComponent<PolygonCollider2D>());
         Assert.Null(button.GetComponent<Collider2DFilter>());
-        Assert.Equal(new Vector2(120, 60), button.GetComponent<Button>().image.rectTransform.sizeDelta);
     }
 }

@@ -12,7 +12,7 @@ public static class PlugServer
         Thread.Sleep(Timeout.Infinite);
     }
 
-    public static HttpListener Start(int port)
+    public static void Start(int port)
     {
         var listener = new HttpListener();
         listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -24,7 +24,6 @@ public static class PlugServer
                 Answer(await listener.GetContextAsync());
             }
         });
-        return listener;
     }
 
     static void Answer(HttpListenerContext context)
@@ -38,7 +37,6 @@ public static class PlugServer
         if (File.Exists(file))
         {
             var body = File.ReadAllBytes(file);
-            context.Response.ContentType = path.EndsWith(".png") ? "image/png" : "application/json";
             context.Response.OutputStream.Write(body);
         }
         else

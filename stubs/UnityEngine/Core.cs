@@ -142,12 +142,26 @@ namespace UnityEngine
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
     }
 
+    public static class RectTransformUtility
+    {
+        /// <summary>No camera: an overlay canvas, whose world is the screen. A camera sees the origin at the screen's centre.</summary>
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 worldPoint)
+        {
+            worldPoint = cam ? screenPoint - new Vector2(cam.pixelWidth / 2, cam.pixelHeight / 2) : screenPoint;
+            return true;
+        }
+    }
+
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
     }
 
-    public class Camera : Behaviour { }
+    public class Camera : Behaviour
+    {
+        public int pixelWidth { get; set; }
+        public int pixelHeight { get; set; }
+    }
 
     public class MonoBehaviour : Behaviour
     {

@@ -49,14 +49,15 @@ namespace UnityEngine
         public int height { get; }
     }
 
-    public enum SpriteMeshType { FullRect, Tight }
+    public enum SpriteMeshType { FullRect }
 
     public class Sprite : Object
     {
         public Rect rect { get; private set; }
+        public Texture2D texture { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-            => new Sprite { rect = rect };
+            => new Sprite { rect = rect, texture = texture };
     }
 
     public class Renderer : Component
