@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -88,7 +87,7 @@ namespace DORDANOR.ShamelessPlug
             }
         }
 
-        public System.Collections.IEnumerator LoadSprites(float pixelsPerUnit, Vector2 pivot)
+        public IEnumerator LoadSprites(float pixelsPerUnit, Vector2 pivot)
         {
             if (!IsDataValid)
             {
