@@ -20,10 +20,9 @@ namespace DORDANOR.ShamelessPlug
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
         {
             RectTransformUtility.ScreenPointToWorldPointInRectangle((RectTransform)transform, sp, eventCamera, out var wp);
-            for (int i = _colliders.Length, j = 0; j < i; ++j)
+            for (int count = _colliders.Length, i = 0; i < count; ++i)
             {
-                var c = _colliders[j];
-                if (c.OverlapPoint(wp))
+                if (_colliders[i].OverlapPoint(wp))
                 {
                     return true;
                 }

@@ -84,9 +84,9 @@ namespace DORDANOR.ShamelessPlug
             var adj = (_pivot - new Vector2(0.5f, 0.5f)) * 2;
             adj.x *= ext.x;
             adj.y *= ext.y;
-            for (int i = shape.Length, j = 0; j < i; ++j)
+            for (int count = shape.Length, i = 0; i < count; ++i)
             {
-                shape[j] = shape[j] / _pixelsPerUnit - adj;
+                shape[i] = shape[i] / _pixelsPerUnit - adj;
             }
         }
 

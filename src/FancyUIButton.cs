@@ -82,9 +82,9 @@ namespace DORDANOR.ShamelessPlug
                 var adj = (rt.pivot - new Vector2(0.5f, 0.5f)) * 2;
                 adj.x *= ext.x;
                 adj.y *= ext.y;
-                for (int i = shape.Length, j = 0; j < i; ++j)
+                for (int count = shape.Length, i = 0; i < count; ++i)
                 {
-                    shape[j] -= adj;
+                    shape[i] -= adj;
                 }
             }
         }
