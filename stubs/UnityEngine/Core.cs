@@ -147,7 +147,7 @@ namespace UnityEngine
         /// <summary>No camera: an overlay canvas, whose world is the screen. A camera sees the origin at the screen's centre.</summary>
         public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 worldPoint)
         {
-            worldPoint = cam ? screenPoint - new Vector2(cam.pixelWidth / 2, cam.pixelHeight / 2) : screenPoint;
+            worldPoint = cam ? screenPoint - new Vector2(cam.pixelWidth / 2f, cam.pixelHeight / 2f) : screenPoint;
             return true;
         }
     }
